@@ -46,6 +46,7 @@ namespace FileSystemWatcherTest.Tests
             while (!done() && watch.ElapsedMilliseconds < milliseconds)
             {
                 Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
             }
         }
 
