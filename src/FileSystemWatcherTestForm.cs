@@ -29,8 +29,16 @@ namespace FileSystemWatcherTest
 
         private void watchFolderButton_Click(object sender, EventArgs e)
         {
-            // An empty or missing directory makes this setter throw.
-            fsw.Path = watchTextBox.Text;
+            // An empty or missing directory makes this setter throw; say why and keep the old watch.
+            try
+            {
+                fsw.Path = watchTextBox.Text;
+            }
+            catch (ArgumentException ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
             fsw.EnableRaisingEvents = true;
             // Removing first keeps exactly one subscription, so clicking again does not add each
             // name twice.
@@ -60,6 +68,10 @@ namespace FileSystemWatcherTest
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                fsw.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -50,9 +50,11 @@ namespace FileSystemWatcherTest.Tests
             }
         }
 
-        // The folder dialog is modal: a timer answers it from inside its loop.
-        void Browse(bool ok)
+        // Dialogs are modal: a timer answers the one that the click opens from inside its loop.
+        // Returns whether one opened.
+        bool Answer(Action click, Action<Form> answer)
         {
+            bool opened = false;
             using (var timer = new Timer { Interval = 200 })
             {
                 timer.Tick += (s, e) =>
@@ -60,14 +62,21 @@ namespace FileSystemWatcherTest.Tests
                     var dialog = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f != form);
                     if (dialog == null) return;
                     timer.Stop();
-                    var tree = dialog.Controls.OfType<TreeView>().Single();
-                    tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Personal");
-                    ((Button)(ok ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
+                    opened = true;
+                    answer(dialog);
                 };
                 timer.Start();
-                Click("directoryButton");
+                click();
             }
+            return opened;
         }
+
+        void Browse(bool ok) => Answer(() => Click("directoryButton"), dialog =>
+        {
+            var tree = dialog.Controls.OfType<TreeView>().Single();
+            tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Personal");
+            ((Button)(ok ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
+        });
 
         [Fact]
         public void BrowsePutsTheChosenFolderInTheFieldAndCancelKeepsIt()
@@ -113,12 +122,12 @@ namespace FileSystemWatcherTest.Tests
         }
 
         [Fact]
-        public void WatchingAMissingOrEmptiedFolderThrowsAndListsNothing()
+        public void WatchingAMissingOrEmptiedFolderSaysWhyAndListsNothing()
         {
-            Assert.Throws<ArgumentException>(() => Watch(Path.Combine(root, "missing")));
+            Assert.True(Answer(() => Watch(Path.Combine(root, "missing")), dialog => dialog.Close()));
 
             Watch(NewFolder("watched"));
-            Assert.Throws<ArgumentException>(() => Watch(""));
+            Assert.True(Answer(() => Watch(""), dialog => dialog.Close()));
             Assert.Empty(Listed);
         }
     }
